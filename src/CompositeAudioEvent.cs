@@ -21,6 +21,9 @@ public class CompositeAudioEvent : AudioEvent {
         for(int i = 0; i < Entries.Length; i++) {
             sum += Entries[i].Weight;
         }
+        if (sum <= 0) {
+            return;
+        }
 
         var index = UnityEngine.Random.Range(0, sum);
         for(int i = 0; i < Entries.Length; i++) {

@@ -25,6 +25,11 @@ public class GameSaveDataScript : MonoBehaviour, LocalStorageInterface {
 		return null;
 	}
 	
+	// Unity runs every Awake before any Start, so the data is there for the Start methods that read it.
+	void Awake() {
+		LoadData();
+	}
+	
 	public void LoadData() {
 		// Loading happens once only; later calls keep the first instance and its data.
 		if (GameSaveDataScript.loaded) return;
