@@ -467,6 +467,28 @@ public class GameScene
 		return head;
 	}
 
+	/// <summary>Swipes the head in hand, reports it in the goal trigger and then on the floor.</summary>
+	public HeadPrefab Score()
+	{
+		HeadPrefab head = Swipe();
+		HostLoop.Step(0.2f);
+		Goal(head);
+		HostLoop.Step(1f);
+		Hit(head, floor);
+		HostLoop.Step(0.2f);
+		return head;
+	}
+
+	/// <summary>Swipes the head in hand and reports it on the floor alone.</summary>
+	public HeadPrefab Miss()
+	{
+		HeadPrefab head = Swipe();
+		HostLoop.Step(0.2f);
+		Hit(head, floor);
+		HostLoop.Step(1f);
+		return head;
+	}
+
 	/// <summary>The head enters the goal trigger.</summary>
 	public void Goal(HeadPrefab head)
 	{

@@ -15,18 +15,11 @@ public static class Program
 		HostLoop.Step(1f);
 		Show("start, a head in hand", scene);
 
-		HeadPrefab head = scene.Swipe();
-		HostLoop.Step(0.3f);
-		scene.Goal(head);
-		HostLoop.Step(0.2f);
-		scene.Hit(head, scene.floor);
-		HostLoop.Step(1.5f);
+		scene.Score();
+		HostLoop.Step(1f);
 		Show("swiped, in the goal, on the floor", scene);
 
-		head = scene.Swipe();
-		HostLoop.Step(0.3f);
-		scene.Hit(head, scene.floor);
-		HostLoop.Step(1.5f);
+		scene.Miss();
 		Show("swiped, on the floor alone", scene);
 
 		HostLoop.Quit();

@@ -54,14 +54,15 @@ public class JobTests
 	public void AMissEndsTheGameShowsTheLastScoreAndSavesTheBest()
 	{
 		GameScene scene = Play.Scene();
-		Play.Score(scene);
+		scene.Score();
 		Assert.True(scene.mainMenu.menuButton.activeSelf);
-		Play.Miss(scene);
+		scene.Miss();
 		Assert.True(scene.mainMenu.lastScorePanel.activeSelf);
 		Assert.Equal("1", scene.mainMenu.lastScorePanelScore.text);
 		Assert.Equal("LAST: 1", scene.mainMenu.lastScoreCaption.text);
 		Assert.Contains("BEST: 1", scene.mainMenu.bestScoreLabel.text);
 		Assert.True(scene.mainMenu.topSettingsButton.activeSelf && scene.mainMenu.headButton.activeSelf);
+		Assert.Equal(1, SolroDex.cloudStats[0]);
 		Assert.Equal(1, (int)Play.QuitAndRead()["endlessHighscore"]);
 	}
 
@@ -69,7 +70,12 @@ public class JobTests
 	public void ThePauseMenuListsEachModesRecordAndSwitchingIsSaved()
 	{
 		GameScene scene = Play.Scene(Play.Save("\"endlessHighscore\":5", "\"rapidHighscore\":3", "\"maxLevelReached\":4"));
+		RectTransform caption = (RectTransform)scene.gameModeMenu.topCaption.transform;
+		Vector2 rest = caption.anchoredPosition;
 		scene.mainMenu.GameModeClick();
+		Assert.NotEqual(rest, caption.anchoredPosition);
+		HostLoop.Step(0.5f);
+		Assert.Equal(rest, caption.anchoredPosition);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Equal(new[] { "5", "3", "4" }, scene.gameModeMenu.scoreLabels.Select(l => l.text));
 		scene.gameModeMenu.GameModeButton(2);
@@ -103,7 +109,7 @@ public class JobTests
 		scene.gameModeMenu.GameModeButton(3);
 		HostLoop.Frame();
 		Assert.Equal("Lv. 1", scene.shotGUI.textScore.text);
-		Play.Score(scene);
+		scene.Score();
 		Assert.True(scene.mainMenu.levelupPanel.activeSelf);
 		Assert.Equal("Lv. 2", scene.shotGUI.textScore.text);
 		Assert.Equal(2, (int)Play.QuitAndRead()["maxLevelReached"]);
@@ -116,12 +122,12 @@ public class JobTests
 		for (int i = 0; i < 3; i++)
 		{
 			Assert.False(scene.shooter.comboMeter.activeSelf);
-			Play.Score(scene);
+			scene.Score();
 		}
 		Assert.True(scene.shooter.comboMeter.activeSelf);
-		Play.Score(scene);
+		scene.Score();
 		Assert.Equal("5", scene.shotGUI.textScore.text);
-		Play.Miss(scene);
+		scene.Miss();
 		HostLoop.Step(1f);
 		Assert.False(scene.shooter.comboMeter.activeSelf);
 	}
@@ -149,7 +155,7 @@ public class JobTests
 		float angle = scene.mainMenu.headButton.transform.localRotation.eulerAngles.z;
 		HostLoop.Step(0.5f);
 		Assert.NotEqual(angle, scene.mainMenu.headButton.transform.localRotation.eulerAngles.z);
-		Play.Miss(scene);
+		scene.Miss();
 		Assert.True(scene.mainMenu.headButton.GetComponent<Animator>().GetBool("throbbing"));
 	}
 

@@ -45,28 +45,6 @@ public static class Play
 		return Saved();
 	}
 
-	/// <summary>Swipes the head in hand, puts it through the goal and lets it fall to the floor.</summary>
-	public static HeadPrefab Score(GameScene scene)
-	{
-		HeadPrefab head = scene.Swipe();
-		HostLoop.Step(0.2f);
-		scene.Goal(head);
-		HostLoop.Step(1f);
-		scene.Hit(head, scene.floor);
-		HostLoop.Step(0.2f);
-		return head;
-	}
-
-	/// <summary>Swipes the head in hand and lets it fall to the floor without a goal.</summary>
-	public static HeadPrefab Miss(GameScene scene)
-	{
-		HeadPrefab head = scene.Swipe();
-		HostLoop.Step(0.2f);
-		scene.Hit(head, scene.floor);
-		HostLoop.Step(1f);
-		return head;
-	}
-
 	public static T[] Active<T>() where T : UnityEngine.Object
 	{
 		return UnityEngine.Object.FindObjectsOfType<T>();
