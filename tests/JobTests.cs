@@ -112,6 +112,8 @@ public class JobTests
 		scene.Score();
 		Assert.True(scene.mainMenu.levelupPanel.activeSelf);
 		Assert.Equal("Lv. 2", scene.shotGUI.textScore.text);
+		scene.Miss();
+		Assert.True(scene.mainMenu.lastScoreCaption.gameObject.activeSelf);
 		Assert.Equal(2, (int)Play.QuitAndRead()["maxLevelReached"]);
 	}
 
@@ -166,11 +168,17 @@ public class JobTests
 		Assert.True(scene.mainMenu.prizeButton.activeSelf);
 		Assert.False(scene.mainMenu.prizeCountdownButton.activeSelf);
 		HostLoop.Step(1f);
+		Transform button = scene.mainMenu.prizeButton.transform;
+		float angle = button.localRotation.eulerAngles.z;
+		HostLoop.Step(0.3f);
+		Assert.NotEqual(angle, button.localRotation.eulerAngles.z);
 		scene.mainMenu.PrizeAvailableClick();
 		int balance = GameSaveDataScript.sharedInstance().SkullBalance;
 		Assert.InRange(balance, 25 + 75, 25 + 84);
 		HostLoop.Step(3f);
 		Assert.Equal(balance.ToString(), scene.mainMenu.skullCounterText.text);
+		Assert.Equal(0f, button.localRotation.eulerAngles.z, 3);
+		Assert.False(scene.mainMenu.prizeButton.activeSelf);
 		Assert.True(scene.mainMenu.prizeCountdownButton.activeSelf);
 		Assert.Matches("^[45]:[0-9]{2}$", scene.mainMenu.prizeCountdownLabel.text);
 		Newtonsoft.Json.Linq.JObject saved = Play.QuitAndRead();

@@ -124,6 +124,8 @@ public class MainMenuRuleTests
 	public void ThrowsWaitWhileTheMenuIsOpenOrAPanelCannotBeSkipped()
 	{
 		GameScene scene = Play.Scene();
+		scene.mainMenu.MenuButtonClick();
+		Assert.False(scene.Swipe().thrown);
 		scene.mainMenu.GameModeClick();
 		Assert.False(scene.Swipe().thrown);
 		scene.gameModeMenu.BackToGame();

@@ -25,11 +25,9 @@ namespace GoogleMobileAds.Api
 	{
 		public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
-		public bool loaded { get; private set; }
+		public void LoadAd(AdRequest request) { }
 
-		public void LoadAd(AdRequest request) { loaded = true; }
-
-		public void Destroy() { loaded = false; }
+		public void Destroy() { }
 	}
 
 	public class InterstitialAd

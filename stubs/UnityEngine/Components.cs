@@ -29,7 +29,6 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string state;
-		public float normalizedTime;
 
 		public bool IsName(string name) { return state == name; }
 	}
@@ -65,7 +64,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { state = state, normalizedTime = normalizedTime };
+			return new AnimatorStateInfo { state = state };
 		}
 
 		internal void Tick(float deltaTime)
