@@ -184,6 +184,7 @@ namespace UnityEngine
 						if (co.owner == m)
 							co.done = true;
 				}
+				// As in Unity, an animator starts again from its default state once re-enabled.
 				if (c is Animator a)
 					a.Play("New State");
 			}
