@@ -8,7 +8,7 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
-		Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "zombie-throw-save");
+		Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "head-game-save");
 		Directory.CreateDirectory(Application.persistentDataPath);
 		GameScene scene = GameScene.Build();
 

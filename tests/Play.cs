@@ -27,7 +27,7 @@ public static class Play
 	public static void NewFolder(string save = null)
 	{
 		HostLoop.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "zombie-throw-tests", Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "head-game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		if (save != null)
 			File.WriteAllText(Path.Combine(Application.persistentDataPath, "savegame.dat"), save);
