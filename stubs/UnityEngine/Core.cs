@@ -159,15 +159,7 @@ namespace UnityEngine
 		void Activate()
 		{
 			foreach (MonoBehaviour m in components.OfType<MonoBehaviour>().ToArray())
-			{
-				if (!m.awoken && activeInHierarchy)
-				{
-					m.awoken = true;
-					HostLoop.Call(m, "Awake");
-				}
-				if (m.enabled && activeInHierarchy)
-					HostLoop.Call(m, "OnEnable");
-			}
+				Wake(m);
 			foreach (Transform child in transform.children.ToArray())
 				if (child.gameObject.activeInHierarchy)
 					child.gameObject.Activate();
@@ -207,14 +199,21 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			Component c = Attach(type);
-			if (c is MonoBehaviour m && activeInHierarchy)
+			if (c is MonoBehaviour m)
+				Wake(m);
+			return c;
+		}
+
+		/// <summary>A script on an object active in the hierarchy gets Awake once, then OnEnable while enabled.</summary>
+		void Wake(MonoBehaviour m)
+		{
+			if (!m.awoken && activeInHierarchy)
 			{
 				m.awoken = true;
 				HostLoop.Call(m, "Awake");
-				if (activeInHierarchy)
-					HostLoop.Call(m, "OnEnable");
 			}
-			return c;
+			if (m.enabled && activeInHierarchy)
+				HostLoop.Call(m, "OnEnable");
 		}
 
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
