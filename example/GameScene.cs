@@ -177,7 +177,7 @@ public class GameScene
 		menu.skullCounterImage = UI(skullCounter, "SkullImage");
 		menu.skullCounterText = Label(skullCounter, "SkullCount");
 
-		menu.lastScorePanel = Panel(canvas, "LastScorePanel", "LastScoreAnimation", Clip(1f, ("EnteringFrame", 0.1f)));
+		menu.lastScorePanel = Panel(canvas, "LastScorePanel", "LastScoreAnimation", Clip(3f, ("EnteringFrame", 0.1f), ("LeavingFrame", 2.8f), ("AnimationComplete", 3f)));
 		menu.lastScorePanelScore = Label(menu.lastScorePanel, "Score");
 		menu.levelupPanel = Inactive(Panel(canvas, "LevelUpPanel", "LevelUpAnimation", Clip(2f, ("EnteringFrame", 0.2f), ("LeavingFrame", 1.8f), ("AnimationComplete", 2f))));
 		menu.levelupCurrent = Label(menu.levelupPanel, "Current");

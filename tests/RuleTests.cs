@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -118,6 +119,22 @@ public class MainMenuRuleTests
 		Assert.False(scene.mainMenu.lastScorePanel.activeSelf);
 		Assert.Equal("LAST: 0", scene.mainMenu.lastScoreCaption.text);
 		Assert.Equal(0, GameSaveDataScript.sharedInstance().EndlessHighscore);
+	}
+
+	[Fact]
+	public void AGameOverWithAnInterstitialKeepsThePanelForItsClipAndThenThrowsAgain()
+	{
+		GameScene scene = Play.Scene();
+		foreach (string timer in new[] { "interstitialTime", "interstitialVideoTime", "incentivizedVideoTime" })
+			typeof(AdNetworkManagerScript).GetField(timer, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scene.ads, Play.Now() - 1000);
+		scene.Score();
+		scene.Miss();
+		Assert.False(scene.mainMenu.canSkipPanel());
+		Assert.False(scene.Swipe().thrown);
+		Assert.True(scene.mainMenu.lastScorePanel.activeSelf);
+		HostLoop.Step(3f);
+		Assert.False(scene.mainMenu.lastScorePanel.activeSelf);
+		Assert.True(scene.Swipe().thrown);
 	}
 
 	[Fact]
