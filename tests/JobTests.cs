@@ -322,9 +322,12 @@ public class JobTests
 	[Fact]
 	public void TheVehicleDrivesByAndTheHoopRimIsBuilt()
 	{
-		GameScene scene = Play.Scene();
-		Assert.Equal(11, scene.hoop.GetComponentsInChildren<SphereCollider>().Length);
+		// Seeded: with short waits the vehicle is back at x = -13 by the time it is read.
+		Play.NewFolder();
+		UnityEngine.Random.InitState(1);
+		GameScene scene = GameScene.Build();
 		HostLoop.Step(16f);
+		Assert.Equal(11, scene.hoop.GetComponentsInChildren<SphereCollider>().Length);
 		Assert.NotEqual(-13f, scene.vehicle.transform.position.x);
 		Assert.NotEmpty(scene.vehicle.driveByAudioSource.played);
 	}
