@@ -313,6 +313,10 @@ public class MainMenuScript : MonoBehaviour {
 				}
 				prizeCountdownLabel.text = string.Empty;
 
+				// A countdown restarted on focus may fall due again, so the old wiggle ends first.
+				if (prizeWiggleTween != null) {
+					prizeWiggleTween.destroy ();
+				}
 				prizeButton.transform.localRotation = Quaternion.Euler (0, 0, -15);
 				prizeWiggleTween = Go.to (prizeButton.transform, 1f, new GoTweenConfig ().localRotation (new Vector3 (0f, 0f, 15f)).setEaseType (GoEaseType.BackInOut).setIterations (-1, GoLoopType.PingPong));
 				if (prizeButton.activeInHierarchy) {
@@ -943,15 +947,16 @@ public class MainMenuScript : MonoBehaviour {
 	/// The button is disabled for 2 s of real time so it cannot be tapped twice during the swap.
 	/// </summary>
 	IEnumerator ReplacePrizeButton(GameObject button) {
-		button.GetComponentInChildren<Button> ().enabled = false;
+		Button buttonScript = button.GetComponentInChildren<Button> ();
+		buttonScript.enabled = false;
 		yield return new WaitForSecondsRealtime(2f);
 		if (menuHidden) {
 			StartCoroutine (SwapWhenHidden (button, prizeCountdownButton));
 		} else {
 			swapButtons (button, prizeCountdownButton, true);
 			yield return new WaitForSecondsRealtime (0.5f);
-			button.GetComponentInChildren<Button> ().enabled = true;
 		}
+		buttonScript.enabled = true;
 	}
 
 	IEnumerator ShowPrizeDoublePanel() {

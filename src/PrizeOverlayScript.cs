@@ -58,8 +58,10 @@ public class PrizeOverlayScript : MonoBehaviour
         prizeDisplayImage.SetActive(false);
         starCount.SetActive(true);
         starCountCaption.text = GameSaveDataScript.sharedInstance().SkullBalance.ToString();
+        // With every head owned there is nothing to win: no spin and no preview.
+        bool headsLeft = availableHeads.Count > 0;
         // The spin costs 100, so the button only appears when the balance covers it.
-        if(GameSaveDataScript.sharedInstance().SkullBalance >= 100)
+        if(GameSaveDataScript.sharedInstance().SkullBalance >= 100 && headsLeft)
         {
             spinButton.SetActive(true);
             prizeButtonAnimator.enabled = true;
@@ -70,13 +72,15 @@ public class PrizeOverlayScript : MonoBehaviour
             prizeButtonAnimator.enabled = false;
         }
         backButton.SetActive(true);
-        prizePreview1.gameObject.SetActive(true);
-        prizePreview2.gameObject.SetActive(true);
+        prizePreview1.gameObject.SetActive(headsLeft);
+        prizePreview2.gameObject.SetActive(headsLeft);
         (prizePreview2.transform as RectTransform).anchoredPosition = prizeCycleEnd;
         (prizePreview1.transform as RectTransform).anchoredPosition = prizeCycleStart;
-        // availableHeads must not be empty, or Random.Range(0,0) gives 0 and the index fails.
-        prizePreview2.sprite = headMenu.headCollectionAsset.headList[availableHeads[Random.Range(0,availableHeads.Count)]].previewImage;
-        prizePreview1.sprite = headMenu.headCollectionAsset.headList[availableHeads[Random.Range(0,availableHeads.Count)]].previewImage;
+        if(headsLeft)
+        {
+            prizePreview2.sprite = headMenu.headCollectionAsset.headList[availableHeads[Random.Range(0,availableHeads.Count)]].previewImage;
+            prizePreview1.sprite = headMenu.headCollectionAsset.headList[availableHeads[Random.Range(0,availableHeads.Count)]].previewImage;
+        }
         gameObject.SetActive(true);
         // Pauses the game; every later tween and wait in this overlay uses unscaled time to keep
         // running.

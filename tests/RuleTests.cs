@@ -112,6 +112,41 @@ public class MainMenuRuleTests
 	}
 
 	[Fact]
+	public void APrizeClaimedAsTheMenuHidesLeavesItsButtonUsable()
+	{
+		GameScene scene = Play.Scene(Play.Save("\"prizeTargetTime\":1"));
+		scene.mainMenu.PrizeAvailableClick();
+		HeadPrefab head = scene.Swipe();
+		HostLoop.Step(2.1f);
+		scene.Hit(head, scene.floor);
+		HostLoop.Step(1f);
+		Assert.True(scene.mainMenu.prizeButton.GetComponent<UnityEngine.UI.Button>().enabled);
+	}
+
+	[Fact]
+	public void APrizeDueAgainAfterAFocusChangeStopsWigglingOnceClaimed()
+	{
+		GameScene scene = Play.Scene(Play.Save("\"prizeTargetTime\":1"));
+		HostLoop.Step(1f);
+		HostLoop.Focus(false);
+		HostLoop.Focus(true);
+		HostLoop.Step(1.1f);
+		scene.mainMenu.PrizeAvailableClick();
+		HostLoop.Step(3f);
+		Assert.Equal(0f, scene.mainMenu.prizeButton.transform.localRotation.eulerAngles.z, 3);
+	}
+
+	[Fact]
+	public void WithEveryHeadOwnedThePrizeMachineOpensWithNothingToSpin()
+	{
+		GameScene scene = Play.Scene(Play.Save("\"skullBalance\":300", "\"serializedUnlockValues\":[" + string.Join(",", Enumerable.Repeat(1, 30)) + "]"));
+		scene.mainMenu.CapsuleClick();
+		Assert.True(scene.prizeOverlay.gameObject.activeSelf);
+		Assert.Equal("300", scene.prizeOverlay.starCountCaption.text);
+		Assert.False(scene.prizeOverlay.spinButton.activeSelf || scene.prizeOverlay.prizePreview1.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void AGameWithNoScoreShowsNoLastScorePanel()
 	{
 		GameScene scene = Play.Scene();
