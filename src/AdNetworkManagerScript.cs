@@ -185,9 +185,7 @@ public class AdNetworkManagerScript : MonoBehaviour {
 	}
 
 	private void RequestBanner() {
-		// The Android unit ID is used on both iOS and Android; the iOS ID fields are never read
-		// here.
-		string adUnitId = admobAndroidBannerID;
+		string adUnitId = Application.platform == RuntimePlatform.IPhonePlayer ? admobiOSBannerID : admobAndroidBannerID;
 		// Requests are made only on device, so the editor and desktop players never create a
 		// banner.
 		if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
@@ -198,7 +196,7 @@ public class AdNetworkManagerScript : MonoBehaviour {
 	}
 
 	private void RequestInterstitial() {
-		string adUnitId = admobAndroidInterstitialID;
+		string adUnitId = Application.platform == RuntimePlatform.IPhonePlayer ? admobiOSInterstitialID : admobAndroidInterstitialID;
 		if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
 			interstitialAd = new InterstitialAd(adUnitId);
 			AdRequest request = new AdRequest.Builder().Build();
@@ -386,8 +384,7 @@ public class AdNetworkManagerScript : MonoBehaviour {
 				instance.ShowingInterstitial();
 				return true;
 			}
-			if (!instance.chartboostForVideo && instance.FallbackToVideo()) {
-				// Advertisement.IsReady is not checked here, unlike the branch above.
+			if (!instance.chartboostForVideo && instance.FallbackToVideo() && Advertisement.IsReady("video")) {
 				Advertisement.Show ("video");
 				instance.ShowingInterstitialVideo();
 				return true;
@@ -408,6 +405,7 @@ public class AdNetworkManagerScript : MonoBehaviour {
 				instance.InitChartboost ();
 				instance.EnableVideoDelegates();
 				Chartboost.cacheRewardedVideo(CBLocation.IAPStore);
+				videosStarted = true;
 				instance.videoServiceRequired = true;
 				instance.videoServiceState = true;
 				instance.videoServiceChanges++;

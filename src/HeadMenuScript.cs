@@ -175,6 +175,8 @@ public class HeadMenuScript : MonoBehaviour {
         {
             CreateHeads();
         }
+        // Unlocks may have come from the cloud while the menu was closed.
+        ReloadHeadList();
 
         ShowHeadList(false);
 

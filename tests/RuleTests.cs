@@ -96,6 +96,18 @@ public class SaveDataTests
 		Assert.Equal(new long[] { 0, 1, 1, 0 }, unlocks.values.Take(4));
 		Assert.Equal(0, unlocks.values[30]);
 	}
+
+	[Fact]
+	public void AHeadUnlockedInTheCloudWhileTheHeadMenuIsClosedIsListedOnReopening()
+	{
+		GameScene scene = Play.Scene();
+		scene.mainMenu.HeadMenuClick();
+		scene.headMenu.BackToGame();
+		GameSaveDataScript.sharedInstance().CloudStorageChanged(new CloudDataClass { isUnlockList = true, values = new long[] { 0, 0, 0, 0, 0, 0, 1 } });
+		scene.mainMenu.HeadMenuClick();
+		HostLoop.Frame();
+		Assert.Equal(new[] { -1, 0, 6 }, Play.Active<HeadListItemScript>().Select(c => c.headNumber).OrderBy(n => n));
+	}
 }
 
 public class MainMenuRuleTests
@@ -229,6 +241,19 @@ public class GameplayRuleTests
 		Assert.True(AdNetworkManagerScript.ShowRewardedVideo("skullbonus"));
 		Assert.Equal(45, GameSaveDataScript.sharedInstance().SkullBalance);
 		Assert.False(AdNetworkManagerScript.OfferRewardedVideo());
+		Assert.True(AdNetworkManagerScript.OfferRewardedVideo());
+	}
+
+	[Fact]
+	public void VideoOffersTurnedOnAfterAdsAreRemovedStartChartboostVideos()
+	{
+		Play.NewFolder(Play.Save("\"adsRemoved\":true", "\"videoOffers\":false"));
+		GameScene scene = GameScene.Build();
+		scene.ads.chartboostForVideo = true;
+		HostLoop.Step(0.5f);
+		Assert.False(AdNetworkManagerScript.OfferRewardedVideo());
+		scene.mainMenu.SettingsClick();
+		scene.settingsMenu.ToggleVideoSetting();
 		Assert.True(AdNetworkManagerScript.OfferRewardedVideo());
 	}
 }
