@@ -43,18 +43,27 @@ public class GameDataObject {
 		string path = Path.Combine(Application.persistentDataPath, "savegame.dat");
 		if (File.Exists(path)) {
 			kvString = File.ReadAllText(path);
-			JsonUtility.FromJsonOverwrite(kvString, this);
+			try {
+				JsonUtility.FromJsonOverwrite(kvString, this);
+			} catch (Exception) {
+				// A truncated or malformed file counts as missing, so the backups are tried.
+				checksum = 0;
+			}
 			Debug.Log("Loaded firstPath");
 		}
-		// Save always writes checksum 42, so zero here means the main file was missing or did not
-		// carry it, and the first backup is tried.
+		// Save always writes checksum 42, so zero here means the main file was missing, unreadable
+		// or did not carry it, and the first backup is tried.
 		if (checksum==0) {
 			path = Path.Combine(Application.persistentDataPath, "savegame.backup1");
 			Debug.Log("Trying 2ndPath");
 			loadErrors = true;
 			if (File.Exists(path)) {
 				kvString = File.ReadAllText(path);
-				JsonUtility.FromJsonOverwrite(kvString, this);
+				try {
+					JsonUtility.FromJsonOverwrite(kvString, this);
+				} catch (Exception) {
+					checksum = 0;
+				}
 				Debug.Log("Loaded 2ndPath");
 			}
 		}
@@ -65,7 +74,11 @@ public class GameDataObject {
 			if (File.Exists(path)) {
 				Debug.Log("Loaded 3rdPath");
 				kvString = File.ReadAllText(path);
-				JsonUtility.FromJsonOverwrite(kvString, this);
+				try {
+					JsonUtility.FromJsonOverwrite(kvString, this);
+				} catch (Exception) {
+					checksum = 0;
+				}
 			}
 		}
 		// Data from SolroDex is applied last and overrides anything read from disk; an empty

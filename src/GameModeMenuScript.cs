@@ -93,7 +93,6 @@ public class GameModeMenuScript : MonoBehaviour {
 	public void GameModeButton(int gameMode) {
 		menuScript.ChangeGameMode(gameMode);
 		BackToGame();
-		menuScript.PlayClick();
 	}
 	
 	

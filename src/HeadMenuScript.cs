@@ -431,7 +431,8 @@ public class HeadMenuScript : MonoBehaviour {
     {
         yield return new WaitForSecondsRealtime(0.5f);
 
-        scrollView.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, smallerScrollSize);
+        if (showingAllHeads)
+            scrollView.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, smallerScrollSize);
     }
 
     private void showHeadInfo(int i)
@@ -472,10 +473,9 @@ public class HeadMenuScript : MonoBehaviour {
         {
             if (showingAllHeads)
             {
-                showHeadInfo(headNumber);
-
                 if (headNumber != selectedHead)
                 {
+                    showHeadInfo(headNumber);
                     if (selectedHead > -1)
                     {
                         headList[selectedHead].animator.Play("headItemDefaultState");

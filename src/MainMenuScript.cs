@@ -868,6 +868,7 @@ public class MainMenuScript : MonoBehaviour {
 		}
 		if (pauseAccumulation > 0) {
 			timeSinceVideoReward += (int)pauseAccumulation;
+			pauseAccumulation = 0;
 			// A negative result means the int add wrapped, so it is pinned to int.MaxValue.
 			if (timeSinceVideoReward < 0) {
 				timeSinceVideoReward = int.MaxValue;

@@ -29,6 +29,12 @@ public class SaveDataTests
 		Assert.Equal(61, (int)Play.Saved()["skullBalance"]);
 		Assert.Equal(61, (int)Play.Saved("savegame.backup1")["skullBalance"]);
 		Assert.Equal(60, (int)Play.Saved("savegame.backup2")["skullBalance"]);
+
+		Play.NewFolder(Play.Save("\"skullBalance\":5").TrimEnd('}'));
+		System.IO.File.WriteAllText(File("savegame.backup1"), Play.Save("\"skullBalance\":70"));
+		scene = GameScene.Build();
+		HostLoop.Step(0.1f);
+		Assert.Equal("70", scene.mainMenu.skullCounterText.text);
 	}
 
 	[Fact]
