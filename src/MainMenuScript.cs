@@ -739,7 +739,7 @@ public class MainMenuScript : MonoBehaviour {
 	/// </summary>
 	IEnumerator HidePanel(GameObject panel) {
 		panel.GetComponent<Animator> ().Stop ();
-		Go.to (panel.transform as RectTransform, 0.2f, new GoTweenConfig ().anchoredPosition (new Vector2 (-800f, (panel.transform as RectTransform).anchoredPosition.y))
+		Go.to (panel.transform, 0.2f, new GoTweenConfig ().anchoredPosition (new Vector2 (-800f, (panel.transform as RectTransform).anchoredPosition.y))
 			.setUpdateType (GoUpdateType.TimeScaleIndependentUpdate));
 		DisableAfterAnimation panelScript = panel.GetComponent<DisableAfterAnimation> ();
 		// InFrame keeps the disappear sound from playing twice when the panel is hidden again.

@@ -63,7 +63,7 @@ public class ObjectPoolManager : MonoBehaviour
     {
         for(int i = 0; i < count; i++)
         {
-            GameObject newObj = Instantiate(instance.poolPrefabs[pool], Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject newObj = Instantiate(instance.poolPrefabs[pool], Vector3.zero, Quaternion.identity);
             newObj.name = instance.poolPrefabs[pool].name + "_pool_" + poolCounters[pool];
             poolCounters[pool]++;
             newObj.SetActive(false);

@@ -154,8 +154,8 @@ public class PrizeOverlayScript : MonoBehaviour
                     prize = availableHeads[Random.Range(0,availableHeads.Count)];
                     prizePreview1.sprite = headMenu.headCollectionAsset.headList[prize].previewImage;
                     // The other preview slides out while the winner eases to x = 0, the centre.
-                    Go.to(prizePreview2.transform as RectTransform, 0.2f,new GoTweenConfig().anchoredPosition(prizeCycleEnd).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
-                    Go.to(prizePreview1.transform as RectTransform, 0.5f,new GoTweenConfig().anchoredPosition(new Vector2(0f,prizeCycleEnd.y)).setEaseType(GoEaseType.BackInOut).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
+                    Go.to(prizePreview2.transform, 0.2f,new GoTweenConfig().anchoredPosition(prizeCycleEnd).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
+                    Go.to(prizePreview1.transform, 0.5f,new GoTweenConfig().anchoredPosition(new Vector2(0f,prizeCycleEnd.y)).setEaseType(GoEaseType.BackInOut).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
                     prizeImage = prizePreview1;
                     break;
                 }
@@ -169,8 +169,8 @@ public class PrizeOverlayScript : MonoBehaviour
                 {
                     prize = availableHeads[Random.Range(0,availableHeads.Count)];
                     prizePreview2.sprite = headMenu.headCollectionAsset.headList[prize].previewImage;
-                    Go.to(prizePreview1.transform as RectTransform, 0.2f,new GoTweenConfig().anchoredPosition(prizeCycleEnd).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
-                    Go.to(prizePreview2.transform as RectTransform, 0.5f,new GoTweenConfig().anchoredPosition(new Vector2(0f,prizeCycleEnd.y)).setEaseType(GoEaseType.BackInOut).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
+                    Go.to(prizePreview1.transform, 0.2f,new GoTweenConfig().anchoredPosition(prizeCycleEnd).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
+                    Go.to(prizePreview2.transform, 0.5f,new GoTweenConfig().anchoredPosition(new Vector2(0f,prizeCycleEnd.y)).setEaseType(GoEaseType.BackInOut).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
                     prizeImage = prizePreview2;
                     break;
                 }
@@ -186,14 +186,14 @@ public class PrizeOverlayScript : MonoBehaviour
         prizeDisplayImage.GetComponent<Image>().sprite = prizeImage.sprite;
         prizeImage.gameObject.SetActive(false);
         prizeDisplay.transform.localScale = new Vector3(0.1f,0.1f,0.1f);
-        Go.to(prizeDisplay.transform as RectTransform, 0.6f,new GoTweenConfig().scale(1f).setEaseType(GoEaseType.BackIn).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
+        Go.to(prizeDisplay.transform, 0.6f,new GoTweenConfig().scale(1f).setEaseType(GoEaseType.BackIn).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
         // Starts the display image over the winning preview so the tween grows it from there to
         // its recorded target.
         prizeDisplayImage.transform.position = prizeImage.transform.position;
         (prizeDisplayImage.transform as RectTransform).sizeDelta = (prizeImage.transform as RectTransform).sizeDelta;
         prizeDisplayImage.SetActive(true);
         prizeDisplayImage.GetComponent<Animator>().Play("HeadItemAnimation");
-        Go.to(prizeDisplayImage.transform as RectTransform, 0.6f,new GoTweenConfig().anchoredPosition(prizeImageTargetPosition).sizeDelta(prizeImageTargetSize).setEaseType(GoEaseType.BackIn).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
+        Go.to(prizeDisplayImage.transform, 0.6f,new GoTweenConfig().anchoredPosition(prizeImageTargetPosition).sizeDelta(prizeImageTargetSize).setEaseType(GoEaseType.BackIn).setUpdateType(GoUpdateType.TimeScaleIndependentUpdate));
         StartCoroutine(PrizeSoundEffect());
         // Balance is reduced here, after the reveal starts, so leaving mid-spin is impossible
         // anyway since the back button is hidden.

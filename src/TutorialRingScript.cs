@@ -95,10 +95,10 @@ public class TutorialRingScript : MonoBehaviour
             for (int i = 1; i < pieces; ++i)
             {
 
-                pieceArray[i] = Instantiate(pieceArray[0], pieceArray[0].transform.position, Quaternion.identity) as GameObject;
+                pieceArray[i] = Instantiate(pieceArray[0], pieceArray[0].transform.position, Quaternion.identity);
                 pieceArray[i].transform.SetParent(gameObject.transform);
                 pieceArray[i].transform.localScale = pieceArray[0].transform.localScale;
-                (pieceArray[i].transform as RectTransform).RotateAround(gameObject.transform.position, new Vector3(0f, 0f, 1f), i * 360 / pieces);
+                pieceArray[i].transform.RotateAround(gameObject.transform.position, new Vector3(0f, 0f, 1f), i * 360 / pieces);
             }
             createdArray = true;
 
