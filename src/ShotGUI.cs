@@ -10,44 +10,44 @@ public class ShotGUI : MonoBehaviour
     public Shooter shooter;
     public GoalArea goalArea;
     public TMP_Text textScore;
-    private int tempScore;
-    private int tempProgress;
-    private bool tempScoreIsLevel;
+    private int shownScore;
+    private int shownProgress;
+    private bool shownScoreIsLevel;
     private IEnumerator levelProgressFadeProcess;
     /// <summary>
     /// True while a fade-out runs and false while a fade-in runs; it keeps its last value after the
     /// coroutine ends.
     /// </summary>
-    private bool fading;
+    private bool fadingOut;
 
     private void Update()
     {
         // Leaving level mode forces one refresh even with an unchanged score, so the font size
         // goes back to 160.
-        if ((tempScore != goalArea.score) || tempScoreIsLevel)
+        if ((shownScore != goalArea.score) || shownScoreIsLevel)
         {
             if (shooter.gameMode != 3)
             {
-                if (tempScoreIsLevel)
+                if (shownScoreIsLevel)
                 {
                     textScore.fontSize = 160f;
                 }
-                tempScoreIsLevel = false;
-                tempScore = goalArea.score;
-                textScore.text = tempScore.ToString();
+                shownScoreIsLevel = false;
+                shownScore = goalArea.score;
+                textScore.text = shownScore.ToString();
             }
         } // if
 
         if (shooter.gameMode == 3)
         {
-            if ((tempScore != shooter.mainMenu.currentLevel) || !tempScoreIsLevel)
+            if ((shownScore != shooter.mainMenu.currentLevel) || !shownScoreIsLevel)
             {
-                if (!tempScoreIsLevel)
+                if (!shownScoreIsLevel)
                 {
                     textScore.fontSize = 100f;
                 }
-                tempScoreIsLevel = true;
-                tempScore = shooter.mainMenu.currentLevel;
+                shownScoreIsLevel = true;
+                shownScore = shooter.mainMenu.currentLevel;
                 textScore.text = "Lv. " + shooter.mainMenu.currentLevel.ToString();
             }
 
@@ -63,7 +63,7 @@ public class ShotGUI : MonoBehaviour
                     levelProgressFadeProcess = FadeInLevelProgress();
                     StartCoroutine(levelProgressFadeProcess);
                 }
-                else if ((levelProgressFadeProcess != null) && fading)
+                else if ((levelProgressFadeProcess != null) && fadingOut)
                 {
                     StopCoroutine(levelProgressFadeProcess);
                     levelProgressFadeProcess = FadeInLevelProgress();
@@ -71,10 +71,10 @@ public class ShotGUI : MonoBehaviour
                 }
 
                 // The caption text is rewritten only when the score changes.
-                if (tempProgress != goalArea.score)
+                if (shownProgress != goalArea.score)
                 {
-                    tempProgress = goalArea.score;
-                    shooter.mainMenu.levelProgressCaption.text = tempProgress.ToString();
+                    shownProgress = goalArea.score;
+                    shooter.mainMenu.levelProgressCaption.text = shownProgress.ToString();
                 }
             }
             else
@@ -83,7 +83,7 @@ public class ShotGUI : MonoBehaviour
                 {
                     // A fade-in is still running; stopping it lets the fade-out below start from
                     // the current alpha.
-                    if ((levelProgressFadeProcess != null) && !fading)
+                    if ((levelProgressFadeProcess != null) && !fadingOut)
                     {
                         StopCoroutine(levelProgressFadeProcess);
                         levelProgressFadeProcess = null;
@@ -102,7 +102,7 @@ public class ShotGUI : MonoBehaviour
         {
             if (shooter.mainMenu.levelProgressCaption.gameObject.activeInHierarchy)
             {
-                if ((levelProgressFadeProcess != null) && !fading)
+                if ((levelProgressFadeProcess != null) && !fadingOut)
                 {
                     StopCoroutine(levelProgressFadeProcess);
                     levelProgressFadeProcess = null;
@@ -119,7 +119,7 @@ public class ShotGUI : MonoBehaviour
 
     private IEnumerator FadeInLevelProgress()
     {
-        fading = false;
+        fadingOut = false;
         float alpha = shooter.mainMenu.levelProgressCaption.alpha;
         while (alpha < 1f)
         {
@@ -136,7 +136,7 @@ public class ShotGUI : MonoBehaviour
 
     private IEnumerator FadeOutLevelProgress()
     {
-        fading = true;
+        fadingOut = true;
         float alpha = shooter.mainMenu.levelProgressCaption.alpha;
         while (alpha > 0f)
         {
