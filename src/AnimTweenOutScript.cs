@@ -38,11 +38,11 @@ public class AnimTweenOutScript : MonoBehaviour {
 		StartCoroutine (AnimateSkull ());
 	}
 
-	public void Animate2(int i) {
-		StartCoroutine (AnimateSkullAlt (i));
+	public void AnimateInBurst(int i) {
+		StartCoroutine (AnimateSkullInBurst (i));
 	}
 
-	IEnumerator AnimateSkullAlt(int i) {
+	IEnumerator AnimateSkullInBurst(int i) {
 		transform.localScale = new Vector3 (0.0005f, 0.0005f, 0.0005f);
 		transform.position += new Vector3(0,-0.5f,0);
 		yield return new WaitForSeconds(i*0.05f);

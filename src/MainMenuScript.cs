@@ -934,7 +934,7 @@ public class MainMenuScript : MonoBehaviour {
 			}
 			skull.transform.position = new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), 2.55f + UnityEngine.Random.Range(-0.025f, 0.025f), 1f);
 			skull.GetComponent<AnimTweenOutScript> ().skullAudioSource = shooterScript.secondaryAudio;
-			skull.GetComponent<AnimTweenOutScript> ().Animate2 (i);
+			skull.GetComponent<AnimTweenOutScript> ().AnimateInBurst (i);
 		}
 		StartCoroutine (PlayRewardSound ());
 	}
