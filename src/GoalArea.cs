@@ -23,11 +23,11 @@ public class GoalArea : MonoBehaviour {
 	
 	void OnTriggerEnter (Collider other) {
 		ShotBall sb = other.GetComponent<ShotBall>();
-		HeadPrefab tempPrefab = other.GetComponent<HeadPrefab>();
-		if (tempPrefab != null) {
+		HeadPrefab head = other.GetComponent<HeadPrefab>();
+		if (head != null) {
 			// Each head scores at most once, even if it re-enters the trigger.
-			if (tempPrefab.scored) return; // already scored, so don't do it again
-			tempPrefab.scored = true;
+			if (head.scored) return; // already scored, so don't do it again
+			head.scored = true;
 			
 			// In mode 3 reaching currentLevel with this hit levels up; score has not yet been
 			// raised for this head.
@@ -35,7 +35,7 @@ public class GoalArea : MonoBehaviour {
 				mainMenu.LevelUp();
 			}
 			if (mainMenu.shooterScript.gameMode != 2) {
-				mainMenu.shooterScript.deadZone.Log(tempPrefab);
+				mainMenu.shooterScript.deadZone.Log(head);
 			}
 			mainMenu.couldSpawnSkull();
 		}
